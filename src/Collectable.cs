@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Collectable : MonoBehaviour {
+	/// <summary>
+	/// Toys added to the player's count when this is picked up.
+	/// </summary>
+	public int amount = 1;
+}
