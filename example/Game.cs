@@ -30,6 +30,7 @@ public static class Game {
         Engine.Reset();
         PlayerPrefs.DeleteAll();
         Random.InitState(seed);
+        strideTime = 0;
         Physics2D.IgnoreLayerCollision(GiftLayer, PlayerLayer);
         foreach (int layer in new[] { 0, GiftLayer, DeerLayer, PlayerLayer }) Physics2D.IgnoreLayerCollision(DeerLayer, layer);
         Engine.Scenes = new Action[] { BuildMenu, BuildGame };
@@ -148,11 +149,7 @@ public static class Game {
         player.PickFX = Engine.Prefab(Make("PickFX", 0, 0));
         player.StepFX = Engine.Prefab(Make("StepFX", 0, 0));
         player.comboDeer = deer;
-        player.stepSounds = Clips();
-        player.pickUpSounds = Clips();
-        player.giftDropSounds = Clips();
-        player.giftSounds = Clips();
-        player.giftThrowSounds = Clips();
+        player.stepSounds = player.pickUpSounds = player.giftDropSounds = player.giftSounds = player.giftThrowSounds = Clips();
 
         var camera = Make("Main Camera", 6.8f, 0, tag: "MainCamera");
         camera.AddComponent<Camera>();
@@ -179,7 +176,7 @@ public static class Game {
             ground._player = player;
         }
         // Two segments leapfrog: entering one re-rolls its items and moves the other ahead.
-        var pools = new[] { 15f, -5f }.Select(x => Pool(x, obstacles[0], toys[0], houses[0])).ToArray();
+        var pools = new[] { 15f, -5f }.Select(Pool).ToArray();
         pools[0].otherPref = pools[1].gameObject;
         pools[1].otherPref = pools[0].gameObject;
 
@@ -197,11 +194,12 @@ public static class Game {
         Label("HouseCombo_txt", "x0", ui).fontSize = 30;
         player.comboProgressBar = Make("Combo bar", 0, 0, ui).AddComponent<Image>();
         var window = Make("Game over window", 0, 0, ui);
-        player.totalScoresText = Label("Game over", "", window.transform);
-        player.distanceText = Label("Game over", "", window.transform);
-        player.housesText = Label("Game over", "", window.transform);
-        player.housesMissedText = Label("Game over", "", window.transform);
-        player.giftsWastedText = Label("Game over", "", window.transform);
+        Text Result() => Label("Game over", "", window.transform);
+        player.totalScoresText = Result();
+        player.distanceText = Result();
+        player.housesText = Result();
+        player.housesMissedText = Result();
+        player.giftsWastedText = Result();
         Make("Restart", 0, 0, window.transform).AddComponent<Button>();
         player.gameOverWindow = window;
         player.helpPanel = Hidden(Label("Help", "tap the right half to jump, the left half to throw a gift into a house", ui).gameObject);
@@ -230,19 +228,17 @@ public static class Game {
         return Engine.Prefab(house).transform;
     }
 
-    static GroundPooling Pool(float x, Transform obstacle, Transform toy, Transform house) {
+    // Its pieces are scenery above the running line, so they never crowd the tiles' items.
+    static GroundPooling Pool(float x) {
         var segment = Make("GroundPooling", x, 0);
         Box(segment, 1, 6);
         var pool = segment.AddComponent<GroundPooling>();
         pool.shift = 40;
-        pool.obstacle = Hidden(Item(obstacle, 10, 1.4f, segment.transform));
-        pool.collectable = Hidden(Item(toy, 14, 1.6f, segment.transform));
-        pool.house = Hidden(Item(house, 12, 2.5f, segment.transform));
+        pool.obstacle = Hidden(Make("Pooled obstacle", 10, 4, segment.transform));
+        pool.collectable = Hidden(Make("Pooled toy", 14, 4, segment.transform));
+        pool.house = Hidden(Make("Pooled house", 12, 4, segment.transform));
         return pool;
     }
-
-    static GameObject Item(Transform prefab, float x, float y, Transform parent) =>
-        ((Transform)Object.Instantiate(prefab, new Vector2(parent.position.x + x, y), Quaternion.identity, parent)).gameObject;
 
     static GameObject Make(string name, float x, float y, Transform parent = null, string tag = "Untagged", int layer = 0) {
         var obj = new GameObject(name) { tag = tag, layer = layer };

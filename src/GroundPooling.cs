@@ -13,7 +13,7 @@ public class GroundPooling : MonoBehaviour {
         if(other.tag != "Player")
           return;
 
-        int token = Random.Range(0,2);
+        int token = Random.Range(0,3);
         if(token == 0){
            collectable.SetActive(false);
            obstacle.SetActive(true);

@@ -30,7 +30,7 @@ namespace UnityEngine {
         public int layer;
         public bool activeSelf { get; private set; } = true;
         internal bool kept;
-        internal List<Component> components = new List<Component>();
+        internal List<Component> components = new();
 
         public GameObject(string name) {
             this.name = name;
@@ -80,21 +80,19 @@ namespace UnityEngine {
 
     public class Transform : Component {
         internal Transform parent;
-        internal List<Transform> children = new List<Transform>();
+        internal List<Transform> children = new();
         public Vector3 localPosition;
         public Quaternion localRotation;
         public Vector3 localScale = new Vector3(1, 1, 1);
 
-        // World values are the parent's plus the local ones.
+        // The world position is the parent's plus the local one.
         public Vector3 position {
             get => parent == null ? localPosition : parent.position + localPosition;
             set => localPosition = parent == null ? value : value - parent.position;
         }
 
-        public Quaternion rotation {
-            get => parent == null ? localRotation : new Quaternion { eulerAngles = parent.rotation.eulerAngles + localRotation.eulerAngles };
-            set => localRotation = parent == null ? value : new Quaternion { eulerAngles = value.eulerAngles - parent.rotation.eulerAngles };
-        }
+        // Not turned by the parent's: no script needs it.
+        public Quaternion rotation { get => localRotation; set => localRotation = value; }
 
         public void Translate(Vector3 translation) => localPosition += translation;
 
@@ -117,11 +115,11 @@ namespace UnityEngine {
         public const float dt = 0.02f;
         public static Action[] Scenes;
         internal static float time;
-        internal static List<GameObject> objects = new List<GameObject>();
-        internal static List<(GameObject obj, float at)> doomed = new List<(GameObject, float)>();
-        static List<(MonoBehaviour owner, IEnumerator routine, float at)> routines = new List<(MonoBehaviour, IEnumerator, float)>();
+        internal static List<GameObject> objects = new();
+        internal static List<(GameObject obj, float at)> doomed = new();
+        static List<(MonoBehaviour owner, IEnumerator routine, float at)> routines = new();
         static int? sceneToLoad;
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new();
 
         public static void Reset() {
             objects.ToList().ForEach(Kill);
@@ -233,7 +231,7 @@ namespace UnityEngine {
                 return (Component)(copies[c] = copy);
             }).ToList();
             obj.transform.parent = null;
-            obj.transform.children = new List<Transform>();
+            obj.transform.children = new();
             foreach (var child in original.transform.children) Clone(child.gameObject, copies).transform.SetParent(obj.transform);
             return obj;
         }

@@ -33,8 +33,8 @@ namespace UnityEngine {
 
     public static class Physics2D {
         public static Vector2 gravity = new Vector2(0, -9.81f);
-        static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
-        internal static HashSet<(BoxCollider2D, BoxCollider2D)> contacts = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+        static readonly HashSet<(int, int)> ignored = new();
+        internal static HashSet<(BoxCollider2D, BoxCollider2D)> contacts = new();
 
         public static void IgnoreLayerCollision(int layer1, int layer2) {
             ignored.Add((layer1, layer2));

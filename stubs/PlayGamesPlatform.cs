@@ -12,8 +12,8 @@ namespace GooglePlayGames {
         // Host: a test may refuse sign-in.
         public static bool signInRefused;
         public static PlayGamesPlatform Instance { get; private set; } = new PlayGamesPlatform();
-        public readonly Dictionary<string, long> scores = new Dictionary<string, long>();
-        public readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
+        public readonly Dictionary<string, long> scores = new();
+        public readonly Dictionary<string, double> achievements = new();
 
         // Each launch starts a fresh platform.
         public static void Activate() => Social.Active = Instance = new PlayGamesPlatform();

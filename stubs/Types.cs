@@ -49,7 +49,7 @@ namespace UnityEngine {
     }
 
     public static class Random {
-        static System.Random random = new System.Random();
+        static System.Random random = new();
 
         public static void InitState(int seed) => random = new System.Random(seed);
 
@@ -91,7 +91,7 @@ namespace UnityEngine {
 
     // Kept in memory for the process.
     public static class PlayerPrefs {
-        static readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+        static readonly Dictionary<string, int> ints = new();
 
         public static int GetInt(string key, int defaultValue = 0) => ints.TryGetValue(key, out var value) ? value : defaultValue;
         public static void SetInt(string key, int value) => ints[key] = value;
