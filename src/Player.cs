@@ -48,6 +48,7 @@ public class Player : MonoBehaviour {
 
 	#region private variables
 	GameObject _houseCombo_go; //TEXT
+	int _houseComboFontSize;
 
 	Animator _anim;
 	AudioSource _audio;
@@ -95,6 +96,7 @@ public class Player : MonoBehaviour {
 		_audio = GetComponent<AudioSource>();
 
 		_houseCombo_go = GameObject.Find("HouseCombo_txt");
+		_houseComboFontSize = _houseCombo_go.GetComponent<Text>().fontSize;
 		_houseCombo_go.SetActive(false);
 
 		snow.localPosition = new Vector2(2.5f, 0);
@@ -340,11 +342,12 @@ public class Player : MonoBehaviour {
 		if(_houseCombo != 0){
 			_houseCombo = 0;
 			_houseCombo_go.transform.localScale = new Vector2(1f, 1f);
+			_houseCombo_go.GetComponent<Text>().fontSize = _houseComboFontSize;
 			_houseCombo_go.SetActive(false);
 		}
 
 		//Hardcore reached - Fail!
-		if(scores.housesMissed >= _maxMissedHouses){
+		if(scores.housesMissed >= _maxMissedHouses && !_isGameOver){
 			Camera.main.GetComponent<CameraController>().IsFollowing = false;
 			StartCoroutine(GameOver());
 			Social.ReportProgress("ACHIEVEMENT_ID_MISSED_HOUSES", 100.0f, (bool success) => { });

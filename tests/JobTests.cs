@@ -98,11 +98,17 @@ public class JobTests {
         Assert.Equal(1, Run.Scores(player).housesMissed);
         Run.Throw(player, 1);
         Assert.Equal(1, Run.Scores(player).giftsWasted);
+        // A new combo's text starts from its first size.
+        Run.Hit(player);
+        Assert.Equal(31, GameObject.Find("HouseCombo_txt").GetComponent<Text>().fontSize);
         for (int miss = 2; miss < 25; miss++) Run.Miss();
         Assert.False(Run.Get<bool>(player, "_isGameOver"));
         Run.Miss();
         Assert.True(Run.Get<bool>(player, "_isGameOver"));
         Assert.False(Camera.main.GetComponent<CameraController>().IsFollowing);
+        // The run keeps going, but a later miss ends it no second time.
+        Run.Miss();
+        Assert.Equal(2, PlayGamesPlatform.Instance.achievements["ACHIEVEMENT_ID_HOUSES_TOTAL"]);
     }
 
     [Fact]
@@ -148,6 +154,10 @@ public class JobTests {
         Assert.Equal(60, tile.transform.position.x);
         Assert.Contains(Run.Get<List<Transform>>(tile, "_instantiated"), item => item.GetComponent<HouseScript>() != null);
         Assert.Equal(48, GameObject.Find("Shift").transform.position.x);
+        // Some rolls lay out a house.
+        var roll = typeof(GroundPooling).GetMethod("OnTriggerEnter2D", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var rolls = Enumerable.Range(0, 12).Select(_ => { roll.Invoke(pool, new object[] { player.GetComponent<Collider2D>() }); return pool.house.activeSelf; });
+        Assert.Contains(true, rolls);
     }
 
     [Fact]
