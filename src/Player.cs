@@ -313,7 +313,7 @@ public class Player : MonoBehaviour {
 		_houseCombo ++;
 		// Bonus grows with combo: 10 points at combo 1 with goal 50 adds 10.12; at combo 50 it
 		// adds 16.
-		_comboEvent += points * (1 + ((float)_houseCombo / comboEventGoal) * 0.6f);
+		_comboEvent += points * (1 + (_houseCombo / comboEventGoal) * 0.6f);
 		comboProgressBar.fillAmount = _comboEvent / comboEventGoal;
 		// A full bar spawns the deer and empties.
 		if(_comboEvent >= comboEventGoal){
